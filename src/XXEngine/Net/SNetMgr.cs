@@ -68,7 +68,8 @@ namespace XXEngine.Net
 
 		public static void SendMessage(SPacket packet)
 		{
-			if (client == null || !client.Connected || packet == null)
+			TcpClient connection = client;
+			if (connection == null || !connection.Connected || packet == null)
 			{
 				return;
 			}
@@ -83,7 +84,7 @@ namespace XXEngine.Net
 			BinaryPrimitives.WriteInt32LittleEndian(bytes, 4 + data.Length);
 			BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(4), packet.id);
 			data.CopyTo(bytes, 8);
-			client.GetStream().Write(bytes);
+			connection.GetStream().Write(bytes);
 		}
 
 		// An async void method tells the SynchronizationContext current at Connect when it starts
