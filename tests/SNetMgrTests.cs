@@ -39,7 +39,9 @@ namespace XXEngine.Tests
 		{
 			LuaMgr.Start(@"
 				SNetMgr = CS.XXEngine.Net.SNetMgr
-				SNetMgr.ReceiveCallBack = function(packet) SNetMgr.SendMessage({id = packet.id + 1, data = packet.data}) end
+				local function answer(packet) SNetMgr.SendMessage({id = packet.id + 1, data = packet.data}) end
+				SNetMgr.ReceiveCallBack = answer
+				assert(SNetMgr.ReceiveCallBack == answer)
 				SNetMgr.Init('127.0.0.1')
 				SNetMgr.Connect(nil, " + port + ", function() SNetMgr.SendMessage({id = 1, data = 'hi'}) end)");
 			using (TcpClient peer = Accept())
