@@ -183,13 +183,10 @@ namespace XLua.CSObjectWrap
                 ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
 			    // For setters, slot 1 is the object and slot 2 is the value being assigned.
 			    XXEngine.JoystickData gen_to_be_invoked = (XXEngine.JoystickData)translator.FastGetCSObj(L, 1);
-                float gen_value;
-                
 			    // lua_tonumber gives 0 for values that cannot be read as a number, so data.radians
 			    // = "abc" stores 0 instead of raising an error. The value is narrowed from double
 			    // to float, so 0.1 is stored as about 0.100000001.
-			    gen_value = (float)LuaDLL.Lua.lua_tonumber(L, 2);
-				    gen_to_be_invoked.radians = gen_value;
+			    gen_to_be_invoked.radians = (float)LuaDLL.Lua.lua_tonumber(L, 2);
             } catch(System.Exception gen_e) {
                 return LuaDLL.Lua.luaL_error(L, "c# exception:" + gen_e);
             }
@@ -203,12 +200,9 @@ namespace XLua.CSObjectWrap
 		    try {
                 ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
 			    XXEngine.JoystickData gen_to_be_invoked = (XXEngine.JoystickData)translator.FastGetCSObj(L, 1);
-                float gen_value;
-                
 			    // Like radians, a value that is not a number is stored as 0, and the value is
 			    // narrowed to float.
-			    gen_value = (float)LuaDLL.Lua.lua_tonumber(L, 2);
-				    gen_to_be_invoked.angle = gen_value;
+			    gen_to_be_invoked.angle = (float)LuaDLL.Lua.lua_tonumber(L, 2);
             } catch(System.Exception gen_e) {
                 return LuaDLL.Lua.luaL_error(L, "c# exception:" + gen_e);
             }
@@ -221,12 +215,9 @@ namespace XLua.CSObjectWrap
 		    try {
                 ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
 			    XXEngine.JoystickData gen_to_be_invoked = (XXEngine.JoystickData)translator.FastGetCSObj(L, 1);
-                float gen_value;
-                
 			    // No range check is done here; a value such as 400 or -10 is stored exactly as
 			    // passed.
-			    gen_value = (float)LuaDLL.Lua.lua_tonumber(L, 2);
-				    gen_to_be_invoked.angle360 = gen_value;
+			    gen_to_be_invoked.angle360 = (float)LuaDLL.Lua.lua_tonumber(L, 2);
             } catch(System.Exception gen_e) {
                 return LuaDLL.Lua.luaL_error(L, "c# exception:" + gen_e);
             }
@@ -239,11 +230,8 @@ namespace XLua.CSObjectWrap
 		    try {
                 ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
 			    XXEngine.JoystickData gen_to_be_invoked = (XXEngine.JoystickData)translator.FastGetCSObj(L, 1);
-                float gen_value;
-                
 			    // Not clamped here either; any float is stored, including negative values.
-			    gen_value = (float)LuaDLL.Lua.lua_tonumber(L, 2);
-				    gen_to_be_invoked.power = gen_value;
+			    gen_to_be_invoked.power = (float)LuaDLL.Lua.lua_tonumber(L, 2);
             } catch(System.Exception gen_e) {
                 return LuaDLL.Lua.luaL_error(L, "c# exception:" + gen_e);
             }
@@ -256,11 +244,8 @@ namespace XLua.CSObjectWrap
 		    try {
                 ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
 			    XXEngine.JoystickData gen_to_be_invoked = (XXEngine.JoystickData)translator.FastGetCSObj(L, 1);
-                float gen_value;
-                
 			    // A value that is not a number is stored as 0, and the value is narrowed to float.
-			    gen_value = (float)LuaDLL.Lua.lua_tonumber(L, 2);
-				    gen_to_be_invoked.x = gen_value;
+			    gen_to_be_invoked.x = (float)LuaDLL.Lua.lua_tonumber(L, 2);
             } catch(System.Exception gen_e) {
                 return LuaDLL.Lua.luaL_error(L, "c# exception:" + gen_e);
             }
@@ -273,12 +258,9 @@ namespace XLua.CSObjectWrap
 		    try {
                 ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
 			    XXEngine.JoystickData gen_to_be_invoked = (XXEngine.JoystickData)translator.FastGetCSObj(L, 1);
-                float gen_value;
-                
 			    // Each field is written on its own; setting y here does not update x, angle or
 			    // power.
-			    gen_value = (float)LuaDLL.Lua.lua_tonumber(L, 2);
-				    gen_to_be_invoked.y = gen_value;
+			    gen_to_be_invoked.y = (float)LuaDLL.Lua.lua_tonumber(L, 2);
             } catch(System.Exception gen_e) {
                 return LuaDLL.Lua.luaL_error(L, "c# exception:" + gen_e);
             }
