@@ -27,10 +27,10 @@ namespace XLua.CSObjectWrap
             Utils.RegisterFunc(L, -4, "Disconnect", _m_Disconnect_xlua_st_);
             Utils.RegisterFunc(L, -4, "SendMessage", _m_SendMessage_xlua_st_);
 
-            // Index -2 is the getter table and -1 the setter table. Both entries use the same
-            // name, so Lua reads and assigns SNetMgr.ReceiveCallBack like a field.
-            Utils.RegisterFunc(L, -2, "ReceiveCallBack", _g_get_ReceiveCallBack);
-            Utils.RegisterFunc(L, -1, "ReceiveCallBack", _s_set_ReceiveCallBack);
+            // Both entries use the same name, so Lua reads and assigns SNetMgr.ReceiveCallBack
+            // like a field.
+            Utils.RegisterFunc(L, Utils.GETTER_IDX, "ReceiveCallBack", _g_get_ReceiveCallBack);
+            Utils.RegisterFunc(L, Utils.SETTER_IDX, "ReceiveCallBack", _s_set_ReceiveCallBack);
             Utils.EndClassRegister(type, L, translator);
         }
 
